@@ -1,0 +1,169 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using InTheHand.Net;
+using InTheHand.Net.Bluetooth;
+using InTheHand.Net.Sockets;
+using Ideal.PointOfSale.Integration.Models;
+using Ideal.PointOfSale.Integration.Helpers;
+
+namespace Ideal.PointOfSale.Integration.Communication
+{
+    public class BluetoothConnection : IConnection
+    {
+        static BluetoothClient bluetoothClient;
+        static BluetoothAddress bluetoothAddress;
+        static Stream bluetoothStream;
+        static BluetoothDeviceInfo device;
+        static Guid bluetoothServiceGUID;
+        public string DeviceName;
+        public string PinCode;
+        public event PointOfSaleResponseReceived OnPointOfSaleResponseReceived;
+        public event InternalDebugMessageReceived OnInternalDebugMessageReceived;
+        public BluetoothConnection(string deviceName, string pinCode)
+        {
+            bluetoothServiceGUID = BluetoothService.SerialPort;
+            bluetoothClient = new BluetoothClient();
+            DeviceName = deviceName;
+            PinCode = pinCode;
+        }
+
+        public int Connect()
+        {
+            OnInternalDebugMessageReceived?.Invoke("Connecting to Terminal...");            
+            var devices = bluetoothClient.DiscoverDevices().ToList();
+            foreach (var item in devices)
+            {
+                var address = item.DeviceAddress;
+                BluetoothAddress.TryParse(DeviceName, out bluetoothAddress);
+                if(item.DeviceName == DeviceName || item.DeviceAddress == bluetoothAddress)
+                {
+                    device = item;
+                }
+            }
+
+            if(device != null)
+            {
+                bool pairStatus = BluetoothSecurity.PairRequest(device.DeviceAddress, PinCode);
+                bluetoothStream = bluetoothClient.GetStream();
+
+                if (device.Authenticated)
+                {
+                    bluetoothClient.SetPin(PinCode);
+                    bluetoothClient.BeginConnect(device.DeviceAddress, bluetoothServiceGUID, Connecting, device);
+                }
+            }            
+            else
+                return 0;
+
+            return 1;
+        }
+
+        private void Connecting(IAsyncResult result)
+        {
+            if (result.IsCompleted)
+            {
+                OnInternalDebugMessageReceived?.Invoke("Connected");
+                Receiver();
+            }
+        }
+
+        private void Receiver()
+        {
+            BluetoothListener _listener = new BluetoothListener(bluetoothServiceGUID);
+            _listener.ServiceName = "POS";
+            _listener.Start();
+            var _cancelSource = new CancellationTokenSource();
+
+            Task.Run(() => Listener(_cancelSource, _listener));
+        }
+
+        private void Listener(CancellationTokenSource token, BluetoothListener _listener)
+        {
+            try
+            {
+                var responseMessage = string.Empty;
+                while (true)
+                {
+                    using (BluetoothClient _bluetoothClient = _listener.AcceptBluetoothClient())
+                    {
+                        if (token.IsCancellationRequested)
+                        {
+                            return;
+                        }
+
+                        using (var bluetoothStream = _bluetoothClient.GetStream())
+                        {
+                            try
+                            {
+                                byte[] buffer = new byte[4096];
+                                int length = bluetoothStream.Read(buffer, 0, buffer.Length);
+                                responseMessage = ASCIIEncoding.ASCII.GetString(buffer, 0, length);
+
+                                if (!string.IsNullOrEmpty(responseMessage))
+                                    OnPointOfSaleResponseReceived?.Invoke(ASCIIEncoding.ASCII.GetBytes(responseMessage));
+                            }
+                            catch (IOException)
+                            {
+                                _bluetoothClient.Close();
+                                break;
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                OnInternalDebugMessageReceived?.Invoke(ex.Message);
+            }
+        }       
+
+        public void Disconnect()
+        {
+            bluetoothClient.Close();
+            OnInternalDebugMessageReceived?.Invoke("Disconnected");
+        }
+
+        public void SendCommand(byte[] commandBytes)
+        {
+            OnInternalDebugMessageReceived?.Invoke("Sending Command...");
+            bluetoothStream.Write(commandBytes, 0, commandBytes.Length);
+            OnInternalDebugMessageReceived?.Invoke("Sent Command");
+        }
+
+        public void SendCommand(CommandModel commandModel)
+        {
+            OnInternalDebugMessageReceived?.Invoke("Sending Command...");
+            commandModel = CommandModel.SetDefaultValues(commandModel);
+            byte[] message = ASCIIEncoding.ASCII.GetBytes(Utility.RequestWriter(commandModel));
+            bluetoothStream.Write(message, 0, message.Length);
+            OnInternalDebugMessageReceived?.Invoke("Sent Command");
+        }
+
+        public void SendCommand(int TransactionTypeId, string CurrencyCode, string MessageType, string Amount, string AuthorizationNumber, string ECRNumber, string CardNumber, string CardExpiryDate, string SpareField)
+        {
+            OnInternalDebugMessageReceived?.Invoke("Sending Command...");
+            CommandModel commandModel = new CommandModel()
+            {
+                TransactionTypeId = TransactionTypeId,
+                CurrencyCode = CurrencyCode,
+                MessageType = MessageType,
+                Amount = Amount,
+                AuthorizationNumber = AuthorizationNumber,
+                ECRNumber = ECRNumber,
+                CardNumber = CardNumber,
+                CardExpiryDate = CardExpiryDate,
+                SpareField = SpareField
+            };
+
+            var stream = bluetoothClient.GetStream();
+            commandModel = CommandModel.SetDefaultValues(commandModel);
+            byte[] message = ASCIIEncoding.ASCII.GetBytes(Utility.RequestWriter(commandModel));
+            stream.Write(message, 0, message.Length);
+            OnInternalDebugMessageReceived?.Invoke("Sent Command");
+        }
+    }
+}
