@@ -48,7 +48,6 @@ namespace Ideal.PointOfSale.Integration.Communication
             if(device != null)
             {
                 bool pairStatus = BluetoothSecurity.PairRequest(device.DeviceAddress, PinCode);
-                bluetoothStream = bluetoothClient.GetStream();
 
                 if (device.Authenticated)
                 {
@@ -66,6 +65,7 @@ namespace Ideal.PointOfSale.Integration.Communication
         {
             if (result.IsCompleted)
             {
+                bluetoothStream = bluetoothClient.GetStream();
                 OnInternalDebugMessageReceived?.Invoke("Connected");
                 Receiver();
             }
