@@ -83,8 +83,9 @@ namespace Terminal
                 request.Append((Char)next);
                 if (next == EndOfText[0])
                 {
-                    var answer = Answer(request.ToString());
-                    Console.WriteLine("Request: " + Named(request.ToString()));
+                    var text = request.ToString();
+                    var answer = Answer(text);
+                    Console.WriteLine("Request: " + Named(text));
                     Console.WriteLine("Answer:  " + Named(answer));
                     reply(Encoding.ASCII.GetBytes(answer));
                     request.Clear();

@@ -1,4 +1,3 @@
-using Ideal.PointOfSale.Integration.Helpers;
 using Xunit;
 using static Ideal.PointOfSale.Integration.Helpers.Enumerations;
 
