@@ -2,7 +2,8 @@
 // Only the members that BluetoothConnection uses. The radio's surroundings come from two settings:
 //   BLUETOOTH_DEVICES        the devices in range, entries "name,address,pin,host:port" separated by ';'
 //                            (an RFCOMM link to a device is a TCP connection to its host:port);
-//   BLUETOOTH_LISTENER_PORT  the loopback port on which a BluetoothListener takes incoming links.
+//   BLUETOOTH_LISTENER_PORT  the loopback port on which a BluetoothListener takes incoming links
+//                            (any free port when it is not set).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -136,11 +137,7 @@ namespace InTheHand.Net.Bluetooth
         internal static Int32 ListenerPort()
         {
             var setting = Environment.GetEnvironmentVariable("BLUETOOTH_LISTENER_PORT");
-            if (String.IsNullOrEmpty(setting))
-            {
-                throw new InvalidOperationException("BLUETOOTH_LISTENER_PORT is not set.");
-            }
-            return Int32.Parse(setting);
+            return String.IsNullOrEmpty(setting) ? 0 : Int32.Parse(setting);
         }
     }
 }
@@ -212,6 +209,12 @@ namespace InTheHand.Net.Sockets
                 throw new IOException("Device " + address + " is not in range or not paired.");
             }
             link.Connect(device.Host, device.Port);
+        }
+
+        /// <summary>Waits for the link that BeginConnect started, and throws what stopped it.</summary>
+        public void EndConnect(IAsyncResult result)
+        {
+            ((Task)result).GetAwaiter().GetResult();
         }
 
         /// <summary>Throws InvalidOperationException while the client is not connected.</summary>

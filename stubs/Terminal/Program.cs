@@ -4,8 +4,7 @@
 // or with NAK when the request does not start with STX or has no message type.
 //   tcp PORT        listens on 127.0.0.1:PORT and answers on the same connection;
 //   serial PATH     opens the terminal's end of a serial line (a pty) and answers on it;
-//   bluetooth PORT  listens on 127.0.0.1:PORT as the device's serial-port service and answers
-//                   by linking to the ECR's listener at 127.0.0.1:$BLUETOOTH_LISTENER_PORT.
+//   bluetooth PORT  listens on 127.0.0.1:PORT as the device's serial-port service and answers on the same link.
 using System;
 using System.IO;
 using System.Linq;
@@ -25,7 +24,7 @@ namespace Terminal
 
         public static Int32 Main(String[] args)
         {
-            if (args.Length == 2 && args[0] == "tcp")
+            if (args.Length == 2 && (args[0] == "tcp" || args[0] == "bluetooth"))
             {
                 Listen(Int32.Parse(args[1]), stream => Serve(stream, answer => stream.Write(answer, 0, answer.Length)));
             }
@@ -36,17 +35,6 @@ namespace Terminal
                     Console.WriteLine("Terminal on " + args[1]);
                     Serve(line, answer => line.Write(answer, 0, answer.Length));
                 }
-            }
-            else if (args.Length == 2 && args[0] == "bluetooth")
-            {
-                Listen(Int32.Parse(args[1]), stream => Serve(stream, answer =>
-                {
-                    var listenerPort = Int32.Parse(Environment.GetEnvironmentVariable("BLUETOOTH_LISTENER_PORT"));
-                    using (var link = new TcpClient("127.0.0.1", listenerPort))
-                    {
-                        link.GetStream().Write(answer, 0, answer.Length);
-                    }
-                }));
             }
             else
             {

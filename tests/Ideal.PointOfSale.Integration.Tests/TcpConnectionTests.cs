@@ -21,7 +21,7 @@ namespace Ideal.PointOfSale.Integration.Tests
             var answers = new BlockingCollection<Byte[]>();
             connection.OnPointOfSaleResponseReceived += answers.Add;
 
-            Assert.Equal(1, connection.Connect());
+            Assert.Equal((Int32)ErrorCode.OK, connection.Connect());
             using (var link = terminal.AcceptTcpClient())
             {
                 var command = new CommandModel { TransactionTypeId = 1, Amount = "1000" };
@@ -37,9 +37,9 @@ namespace Ideal.PointOfSale.Integration.Tests
         }
 
         [Fact]
-        public void ConnectReturnsZeroWhenNothingListens()
+        public void ConnectReturnsThePortConnectionErrorWhenNothingListens()
         {
-            Assert.Equal(0, new TCPConnection("127.0.0.1", Wire.FreePort()).Connect());
+            Assert.Equal((Int32)ErrorCode.ERROR_PORT_CONNECTION, new TCPConnection("127.0.0.1", Wire.FreePort()).Connect());
         }
     }
 }

@@ -34,6 +34,7 @@ namespace Ideal.PointOfSale.Integration.Communication
         public int Connect()
         {
             OnInternalDebugMessageReceived?.Invoke("Connecting to Terminal...");            
+            device = null;
             var devices = bluetoothClient.DiscoverDevices().ToList();
             foreach (var item in devices)
             {
@@ -52,17 +53,28 @@ namespace Ideal.PointOfSale.Integration.Communication
                 if (device.Authenticated)
                 {
                     bluetoothClient.SetPin(PinCode);
-                    bluetoothClient.BeginConnect(device.DeviceAddress, bluetoothServiceGUID, Connecting, device);
+                    try
+                    {
+                        Connecting(bluetoothClient.BeginConnect(device.DeviceAddress, bluetoothServiceGUID, null, device));
+                    }
+                    catch (Exception ex)
+                    {
+                        OnInternalDebugMessageReceived?.Invoke("Failed to Connect.." + ex);
+                        return 6;
+                    }
                 }
+                else
+                    return 6;
             }            
             else
-                return 0;
+                return 6;
 
-            return 1;
+            return 0;
         }
 
         private void Connecting(IAsyncResult result)
         {
+            bluetoothClient.EndConnect(result);
             if (result.IsCompleted)
             {
                 bluetoothStream = bluetoothClient.GetStream();
@@ -73,6 +85,8 @@ namespace Ideal.PointOfSale.Integration.Communication
 
         private void Receiver()
         {
+            var stream = bluetoothStream;
+            Task.Run(() => Reader(stream));
             BluetoothListener _listener = new BluetoothListener(bluetoothServiceGUID);
             _listener.ServiceName = "POS";
             _listener.Start();
@@ -120,6 +134,23 @@ namespace Ideal.PointOfSale.Integration.Communication
                 OnInternalDebugMessageReceived?.Invoke(ex.Message);
             }
         }       
+
+        private void Reader(Stream stream)
+        {
+            try
+            {
+                byte[] buffer = new byte[4096];
+                int length;
+                while ((length = stream.Read(buffer, 0, buffer.Length)) > 0)
+                {
+                    OnPointOfSaleResponseReceived?.Invoke(buffer.Take(length).ToArray());
+                }
+            }
+            catch (Exception ex)
+            {
+                OnInternalDebugMessageReceived?.Invoke(ex.Message);
+            }
+        }
 
         public void Disconnect()
         {

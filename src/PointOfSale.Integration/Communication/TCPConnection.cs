@@ -30,10 +30,10 @@ namespace Ideal.PointOfSale.Integration.Communication
             catch (Exception ex)
             {
                 OnInternalDebugMessageReceived?.Invoke("Failed to Connect.." + ex);
-                return 0;
+                return 6;
             }
             OnInternalDebugMessageReceived?.Invoke("Connected");
-            return 1;
+            return 0;
         }
 
         public void Disconnect()

@@ -115,7 +115,7 @@ namespace Ideal.PointOfSale.Integration.Helpers
 
             for (int i = 0; i < bytesList.Count; i++)
             {
-                decimalValue += bytesList[i] * ((1) << (i * 8));
+                decimalValue += (long)bytesList[i] << (i * 8);
             }
             return decimalValue;
         }
@@ -163,20 +163,7 @@ namespace Ideal.PointOfSale.Integration.Helpers
                 bytes[i] = GetNextByte();
             }
 
-            var sBytes = BitConverter.ToString(bytes).Replace("-", string.Empty);
-            sBytes = Convert.ToString(Convert.ToInt32(sBytes, 16), 2);
-            var len = sBytes.Length;
-
-            if (len % 4 != 0)
-            {
-                var reminder = 4 - len % 4;
-
-                for (int i = 0; i < reminder; i++)
-                {
-                    sBytes = "0" + sBytes;
-                }
-            }
-            return sBytes;
+            return String.Concat(bytes.Select(b => Convert.ToString(b, 2).PadLeft(8, '0')));
         }
         public String ToBinary2(int numberOfBytes)
         {
