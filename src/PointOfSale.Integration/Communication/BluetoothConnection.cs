@@ -60,16 +60,16 @@ namespace Ideal.PointOfSale.Integration.Communication
                     catch (Exception ex)
                     {
                         OnInternalDebugMessageReceived?.Invoke("Failed to Connect.." + ex);
-                        return 6;
+                        return (int)ErrorCode.ERROR_PORT_CONNECTION;
                     }
                 }
                 else
-                    return 6;
+                    return (int)ErrorCode.ERROR_PORT_CONNECTION;
             }            
             else
-                return 6;
+                return (int)ErrorCode.ERROR_PORT_CONNECTION;
 
-            return 0;
+            return (int)ErrorCode.OK;
         }
 
         private void Connecting(IAsyncResult result)

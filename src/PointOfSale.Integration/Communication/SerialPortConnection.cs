@@ -40,19 +40,19 @@ namespace Ideal.PointOfSale.Integration.Communication
                     serialPort.Open();
                     isConnected = true;
                     OnInternalDebugMessageReceived?.Invoke("Connected");
-                    return 0;
+                    return (int)ErrorCode.OK;
                 }
                 else
                 {
                     OnInternalDebugMessageReceived?.Invoke("Already Connected");
                     isConnected = true;
-                    return 0;
+                    return (int)ErrorCode.OK;
                 }
             }
             catch (Exception ex)
             {
                 OnInternalDebugMessageReceived?.Invoke(ex.Message);
-                return 6;
+                return (int)ErrorCode.ERROR_PORT_CONNECTION;
             }
         }
 

@@ -30,10 +30,10 @@ namespace Ideal.PointOfSale.Integration.Communication
             catch (Exception ex)
             {
                 OnInternalDebugMessageReceived?.Invoke("Failed to Connect.." + ex);
-                return 6;
+                return (int)ErrorCode.ERROR_PORT_CONNECTION;
             }
             OnInternalDebugMessageReceived?.Invoke("Connected");
-            return 0;
+            return (int)ErrorCode.OK;
         }
 
         public void Disconnect()

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Ideal.PointOfSale.Integration.Helpers;
 
 namespace Ideal.PointOfSale.Integration.Models
 {
@@ -109,7 +110,7 @@ namespace Ideal.PointOfSale.Integration.Models
         public static CommandModel SetDefaultValues(CommandModel commandModel)
         {
             if (commandModel.TransactionTypeId <= 0)
-                commandModel.TransactionTypeId = 06;
+                commandModel.TransactionTypeId = Enumerations.TransactionType.Logon.Id;
             if (String.IsNullOrEmpty(commandModel.CurrencyCode))
                 commandModel.CurrencyCode = "634";
             if (String.IsNullOrEmpty(commandModel.MessageType))
