@@ -38,7 +38,6 @@ namespace Ideal.PointOfSale.Integration.Communication
             var devices = bluetoothClient.DiscoverDevices().ToList();
             foreach (var item in devices)
             {
-                var address = item.DeviceAddress;
                 BluetoothAddress.TryParse(DeviceName, out bluetoothAddress);
                 if(item.DeviceName == DeviceName || item.DeviceAddress == bluetoothAddress)
                 {
@@ -48,7 +47,7 @@ namespace Ideal.PointOfSale.Integration.Communication
 
             if(device != null)
             {
-                bool pairStatus = BluetoothSecurity.PairRequest(device.DeviceAddress, PinCode);
+                BluetoothSecurity.PairRequest(device.DeviceAddress, PinCode);
 
                 if (device.Authenticated)
                 {

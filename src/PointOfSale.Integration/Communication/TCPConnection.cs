@@ -17,7 +17,7 @@ namespace Ideal.PointOfSale.Integration.Communication
         {
             _client = ScsClientFactory.CreateClient(new ScsTcpEndPoint(IpAddress, Port));
             _client.MessageReceived += Client_MessageReceived;
-            var reconnector = new ClientReConnecter(_client) { ReConnectCheckPeriod = 45000 };
+            new ClientReConnecter(_client) { ReConnectCheckPeriod = 45000 };
         }
 
         public int Connect()

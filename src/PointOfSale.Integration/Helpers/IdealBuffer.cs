@@ -33,7 +33,7 @@ namespace Ideal.PointOfSale.Integration.Helpers
 
             for (int i = 0; i < bytesList.Count; i++)
             {
-                decimalValue += bytesList[i] * ((1) << (i * 8));
+                decimalValue += bytesList[i] * (1 << (i * 8));
             }
             return decimalValue;
         }
@@ -133,14 +133,13 @@ namespace Ideal.PointOfSale.Integration.Helpers
 
         public int GetOccuranceOrder(int length, String ascii, int occuranceNumber)
         {
-            List<byte> source = _data;
             byte[] byteData = new byte[1];
             int count = 0;
-            if (source.Count > 0)
+            if (_data.Count > 0)
             {
                 for (int i = 0; i < length; i++)
                 {
-                    byteData[0] = source[i];
+                    byteData[0] = _data[i];
                     var asciiData = System.Text.Encoding.ASCII.GetString(byteData);
                     if (asciiData == ascii)
                     {
