@@ -37,9 +37,9 @@ namespace Ideal.PointOfSale.Integration.Helpers
             {
                 get { return new ResponseCode(3, "082", 99); }
             }
-            private ResponseCode(int id, String hex, Int32 errorCode)
+            private ResponseCode(int id, String value, Int32 errorCode)
             {
-                value = hex;
+                this.value = value;
                 this.errorCode = errorCode;
                 this.id = id;
             }
@@ -691,9 +691,9 @@ namespace Ideal.PointOfSale.Integration.Helpers
             {
                 get { return new ErrorType(22, "Transaction Will Reversed ,TWR", "Transaction Will Reversed"); }
             }
-            private ErrorType(int id, String hex, String message)
+            private ErrorType(int id, String value, String message)
             {
-                value = hex;
+                this.value = value;
                 this.message = message;
                 this.id = id;
             }

@@ -86,34 +86,34 @@ namespace Ideal.PointOfSale.Integration.Communication
         {
             var stream = bluetoothStream;
             Task.Run(() => Reader(stream));
-            BluetoothListener _listener = new BluetoothListener(bluetoothServiceGUID);
-            _listener.ServiceName = "POS";
-            _listener.Start();
-            var _cancelSource = new CancellationTokenSource();
+            BluetoothListener listener = new BluetoothListener(bluetoothServiceGUID);
+            listener.ServiceName = "POS";
+            listener.Start();
+            var cancelSource = new CancellationTokenSource();
 
-            Task.Run(() => Listener(_cancelSource, _listener));
+            Task.Run(() => Listener(cancelSource, listener));
         }
 
-        private void Listener(CancellationTokenSource token, BluetoothListener _listener)
+        private void Listener(CancellationTokenSource cancelSource, BluetoothListener listener)
         {
             try
             {
                 var responseMessage = string.Empty;
                 while (true)
                 {
-                    using (BluetoothClient _bluetoothClient = _listener.AcceptBluetoothClient())
+                    using (BluetoothClient client = listener.AcceptBluetoothClient())
                     {
-                        if (token.IsCancellationRequested)
+                        if (cancelSource.IsCancellationRequested)
                         {
                             return;
                         }
 
-                        using (var bluetoothStream = _bluetoothClient.GetStream())
+                        using (var stream = client.GetStream())
                         {
                             try
                             {
                                 byte[] buffer = new byte[4096];
-                                int length = bluetoothStream.Read(buffer, 0, buffer.Length);
+                                int length = stream.Read(buffer, 0, buffer.Length);
                                 responseMessage = ASCIIEncoding.ASCII.GetString(buffer, 0, length);
 
                                 if (!string.IsNullOrEmpty(responseMessage))
@@ -121,7 +121,7 @@ namespace Ideal.PointOfSale.Integration.Communication
                             }
                             catch (IOException)
                             {
-                                _bluetoothClient.Close();
+                                client.Close();
                                 break;
                             }
                         }
